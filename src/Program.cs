@@ -102,8 +102,9 @@ namespace CSharpAction
             }
             catch (System.Exception ex)
             {
-                // Any failure, including a denied HKLM write without elevation, shows only a
-                // message box. The HKCU values already written stay in place.
+                // Any failure, including a denied HKLM write without elevation, shows a message
+                // box and ends with exit code 1. The HKCU values already written stay in place.
+                Environment.ExitCode = 1;
                 MessageBox.Show(ex.Message);
             }
         }
