@@ -30,8 +30,8 @@ namespace CSharpAction
                 if (args.Length < 2) return;
 
                 string sCurDir = Directory.GetCurrentDirectory();
-                string sPlatform = args[0].ToString();
-                string sProduct = args[1].ToString();
+                string sPlatform = args[0];
+                string sProduct = args[1];
                 // The path comes from the current directory, not the executable's location, so the
                 // installer has to launch this with its working directory set to the setup root.
                 string sConfig = sCurDir + "\\dll\\ZWConfig.ini";
