@@ -51,7 +51,7 @@ namespace CSharpAction
                     // Prefixing "@" gives the port@host form of a license server entry. An absent
                     // LicenseServer key still produces "@" on its own, which is written to the
                     // registry as is.
-                    string s = "@" + retVal.ToString();
+                    string sLicenseFile = "@" + retVal.ToString();
 
                     GetPrivateProfileString("SetupInfo", "SetupDir", "", retVal, 255, sConfig); //获取安装目录
                     string sSetupDir = retVal.ToString();
@@ -62,7 +62,7 @@ namespace CSharpAction
                     RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(sRegKey);
                     if (regKey != null)
                     {
-                        regKey.SetValue("ZWFLEX_LICENSE_FILE", s);
+                        regKey.SetValue("ZWFLEX_LICENSE_FILE", sLicenseFile);
                         regKey.SetValue("Network", "1");
                         regKey.Close();
                     }
@@ -76,7 +76,7 @@ namespace CSharpAction
                             RegistryKey valRegKeyLocalMachine = regKeyLocalMachine_x86.CreateSubKey(sRegKey);
                             if (valRegKeyLocalMachine != null)
                             {
-                                valRegKeyLocalMachine.SetValue("ZWFLEX_LICENSE_FILE", s);
+                                valRegKeyLocalMachine.SetValue("ZWFLEX_LICENSE_FILE", sLicenseFile);
                                 valRegKeyLocalMachine.SetValue("Network", "1");
                                 valRegKeyLocalMachine.Close();
                             }
@@ -91,7 +91,7 @@ namespace CSharpAction
                             RegistryKey valRegKeyLocalMachine = regKeyLocalMachine_x64.CreateSubKey(sRegKey);
                             if (valRegKeyLocalMachine != null)
                             {
-                                valRegKeyLocalMachine.SetValue("ZWFLEX_LICENSE_FILE", s);
+                                valRegKeyLocalMachine.SetValue("ZWFLEX_LICENSE_FILE", sLicenseFile);
                                 valRegKeyLocalMachine.SetValue("Network", "1");
                                 valRegKeyLocalMachine.Close();
                             }
